@@ -604,6 +604,24 @@ public class TheGameScript : MonoBehaviour
 		PDO.SaveData();
 	}
 
+	public void ToggleSfx()
+	{
+		PDO.SFX_ON = !PDO.SFX_ON;
+		UpdateAudioButtons();
+	}
+
+	public void ToggleMusic()
+	{
+		PDO.MUSIC_ON = !PDO.MUSIC_ON;
+
+		if (PDO.MUSIC_ON)
+			GameObject.Find("Background").GetComponent<MenuBackgroundScript>().ResumeBackgrdoundMusic();
+		else
+			GameObject.Find("Background").GetComponent<MenuBackgroundScript>().PauseBackgrdoundMusic();
+
+		UpdateAudioButtons();
+	}
+
 	public void ClosePauseMenu()
 	{
 		pauseMenu.SetActive(false);
