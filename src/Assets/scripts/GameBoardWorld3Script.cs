@@ -339,7 +339,6 @@ public class GameBoardWorld3Script : MonoBehaviour
 
     void didCompleteRewardedVideo(ChartboostSDK.CBLocation location, int reward)
     {
-        ChartboostSDK.Chartboost.didDismissRewardedVideo -= didDismissRewardedVideo;
         ChartboostSDK.Chartboost.didCompleteRewardedVideo -= didCompleteRewardedVideo;
         rewardOk = true;
     }

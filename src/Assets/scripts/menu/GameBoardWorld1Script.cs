@@ -352,7 +352,6 @@ public class GameBoardWorld1Script : MonoBehaviour {
     }
 
     void didCompleteRewardedVideo(CBLocation location, int reward) {
-        Chartboost.didDismissRewardedVideo -= didDismissRewardedVideo;
         Chartboost.didCompleteRewardedVideo -= didCompleteRewardedVideo;
 
         rewardOk = true;

@@ -413,7 +413,6 @@ public class GameBoardWorld2Script : MonoBehaviour
 
     void didCompleteRewardedVideo(CBLocation location, int reward)
     {
-        Chartboost.didDismissRewardedVideo -= didDismissRewardedVideo;
         Chartboost.didCompleteRewardedVideo -= didCompleteRewardedVideo;
 
         rewardOk = true;
