@@ -36,7 +36,7 @@ public static partial class Scenes
 		Label (specials, "TimeItemsLeft");
 		Label (specials, "InvincibilityItemsLeft");
 		Label (specials, "ToggleItemsLeft");
-		Btn (specials, "UseTimeItem", game.AddMoreTime);
+		Btn (specials, "UseTimeItem", game.UseTimeItem);
 		Btn (specials, "UseInvincibilityItem", game.TimedInvincibility);
 		Btn (specials, "UseToggleItem", game.ToggleAllSwitches);
 		Btn (specials, "CloseSpecials", game.HideSpecials);

@@ -1041,6 +1041,14 @@ public class TheGameScript : MonoBehaviour
 		HideSpecials();
 	}
 
+	public void UseTimeItem()
+	{
+		if ((int)PDO.ITEMS_DATA["moretime"].n == 0)
+			return;
+
+		AddMoreTime();
+	}
+
 	public void AddMoreTime()
 	{
 		timeLeft += 40;
