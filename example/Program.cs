@@ -24,6 +24,7 @@ public class Player
 		"  put NAME X Y                 put the object at (X, Y), where the 2D physics would have moved it\n" +
 		"  wait SECONDS                 run that much game time (60 frames a second)\n" +
 		"  skipad                       the viewer closes the next ad early\n" +
+		"  novideos / nomoreapps        the ad networks have no video / no More Apps page to show (again: they have)\n" +
 		"  show                         print the screen again\n" +
 		"  help                         this list\n" +
 		"  quit                         leave\n";
@@ -108,6 +109,16 @@ public class Player
 				Host.RunSeconds (seconds);
 				frames = 0;
 			}
+			break;
+		case "novideos":
+			Host.NoVideosToShow = !Host.NoVideosToShow;
+			output.Append (Host.NoVideosToShow ? "the ad networks have no video to show\n" : "the ad networks have videos again\n");
+			frames = 0;
+			break;
+		case "nomoreapps":
+			Host.NoMoreAppsToShow = !Host.NoMoreAppsToShow;
+			output.Append (Host.NoMoreAppsToShow ? "the ad network has no More Apps page to show\n" : "the ad network has its More Apps page again\n");
+			frames = 0;
 			break;
 		case "skipad":
 			Host.ViewerClosesNextAdEarly = true;

@@ -31,10 +31,10 @@ namespace UnityEngine.Advertisements
 			isInitialized = true;
 		}
 
-		// Unity Ads refills its ad right after one is shown, so once set up an ad is always ready.
+		// Unity Ads refills its ad right after one is shown, so once set up an ad is ready unless the network has none.
 		public static bool isReady(string placementId = null)
 		{
-			return isInitialized;
+			return isInitialized && !Host.NoVideosToShow;
 		}
 
 		public static void Show(string placementId, ShowOptions options)

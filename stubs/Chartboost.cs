@@ -49,11 +49,17 @@ namespace ChartboostSDK
 
 		static bool Use(string kind, CBLocation location)
 		{
-			return cached.Remove(Key(kind, location));
+			return Has(kind, location) && cached.Remove(Key(kind, location));
+		}
+
+		// the network may have nothing to show: no video (nor interstitial), or no More Apps page
+		static bool Has(string kind, CBLocation location)
+		{
+			return !(kind == "moreapps" ? Host.NoMoreAppsToShow : Host.NoVideosToShow) && cached.Contains(Key(kind, location));
 		}
 
 		public static void cacheInterstitial(CBLocation location) { cached.Add(Key("interstitial", location)); }
-		public static bool hasInterstitial(CBLocation location) { return cached.Contains(Key("interstitial", location)); }
+		public static bool hasInterstitial(CBLocation location) { return Has("interstitial", location); }
 
 		public static void showInterstitial(CBLocation location)
 		{
@@ -61,7 +67,7 @@ namespace ChartboostSDK
 		}
 
 		public static void cacheRewardedVideo(CBLocation location) { cached.Add(Key("rewardedvideo", location)); }
-		public static bool hasRewardedVideo(CBLocation location) { return cached.Contains(Key("rewardedvideo", location)); }
+		public static bool hasRewardedVideo(CBLocation location) { return Has("rewardedvideo", location); }
 
 		// The handlers unsubscribe themselves while being called: each event is read once, when raised.
 		public static void showRewardedVideo(CBLocation location)
@@ -81,7 +87,7 @@ namespace ChartboostSDK
 		}
 
 		public static void cacheMoreApps(CBLocation location) { cached.Add(Key("moreapps", location)); }
-		public static bool hasMoreApps(CBLocation location) { return cached.Contains(Key("moreapps", location)); }
+		public static bool hasMoreApps(CBLocation location) { return Has("moreapps", location); }
 
 		// The page opens and the viewer closes it at once.
 		public static void showMoreApps(CBLocation location)

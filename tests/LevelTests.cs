@@ -1,8 +1,6 @@
 // Playing a level (jobs 9-15): level 1 entered from the first start's game board, played as typed.
 using System.Linq;
-using ChartboostSDK;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using Xunit;
 
 public class LevelTests : GameTest
@@ -155,9 +153,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void OutOfTimeATimeItemIsOfferedFirstAndWithNoOfferTimeIsUpButFoundMineralsPass()
 	{
-		// no ad network has a video to show
-		Advertisement.isInitialized = false;
-		Chartboost.showRewardedVideo(CBLocation.Default);
+		Play("novideos");
 		string screen = Level("hit Coin1", "hit Coin2", "hit Coin3", "key q", "wait 1.5");
 		Assert.Contains("BigText: Time is up", screen);
 		Assert.DoesNotContain("MainText", screen);
@@ -265,13 +261,9 @@ public class LevelTests : GameTest
 	[Fact]
 	public void WithoutAVideoTheComputerOffersMoreAppsAndWithoutEitherItIsBusy()
 	{
-		Advertisement.isInitialized = false;
-		Chartboost.showRewardedVideo(CBLocation.Default);
-		Chartboost.showMoreApps(CBLocation.Default);
+		Play("novideos", "nomoreapps");
 		Assert.Contains("The computer is running / a virus scan", Level("hit Computer"));
-		Play("tap OK", "wait 10.5");
-
-		Chartboost.cacheMoreApps(CBLocation.Default);
+		Play("tap OK", "wait 10.5", "nomoreapps");
 		Assert.Contains("The computer has an unbelievable offer available!", Play("hit Computer"));
 		Assert.Equal(0, Time.timeScale);
 		string screen = Play("tap Yes");
