@@ -56,6 +56,7 @@ public class SoundManagerScript : MonoBehaviour {
 	
 	public void StopMenuMusic()
 	{
+		StopAllCoroutines();
 		StartCoroutine(FadeOutMusic());
 	}
 	
