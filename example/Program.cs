@@ -34,6 +34,7 @@ public class Player
 
 	readonly StringBuilder output = new StringBuilder ();
 	readonly bool verbose;
+	int heard;
 
 	public bool Quitting { get; private set; }
 
@@ -140,6 +141,7 @@ public class Player
 			return Flush ();
 		}
 		output.Append (Screen ());
+		output.Append (Sounds ());
 		return Flush ();
 	}
 
@@ -166,6 +168,15 @@ public class Player
 		List<GameObject> buttons = shown.Where (go => Running (go.GetComponent<Button> ())).ToList ();
 		screen.Append ("buttons: ").Append (string.Join (", ", buttons.Select (go => ShortName (go, buttons)))).Append ('\n');
 		return screen.ToString ();
+	}
+
+	// the sounds played since the last command, and the music and loops that go on (with their volume)
+	string Sounds ()
+	{
+		string played = string.Join (", ", Host.ClipsPlayed.Skip (heard));
+		heard = Host.ClipsPlayed.Count;
+		string playing = string.Join (", ", UnityEngine.Object.FindObjectsOfType<AudioSource> ().Where (a => a.isPlaying && a.loop && a.clip != null).Select (a => a.clip.name + (a.volume < 1 ? " " + a.volume.ToString ("0.##", CultureInfo.InvariantCulture) : "")));
+		return (played == string.Empty ? "" : "sounds: " + played + "\n") + (playing == string.Empty ? "" : "playing: " + playing + "\n");
 	}
 
 	static bool Running (Behaviour b)

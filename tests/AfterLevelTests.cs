@@ -291,8 +291,9 @@ public class AfterLevelTests : GameTest
 		Assert.True(world1.isPlaying);
 		Play("key escape", "wait 1");
 		AudioSource world2 = GameObject.Find("BackgroundMusicWorld2").GetComponent<AudioSource>();
+		Host.ClipsPlayed.Clear();
 		StartLevel(9);
-		Assert.Equal("LevelSwitch", Host.ClipsPlayed.Last());
+		Assert.Contains("LevelSwitch", Host.ClipsPlayed);
 		Assert.True(Any("world2_layer1").activeSelf);
 		Assert.False(Any("world1_layer1").activeSelf);
 		Assert.True(world2.isPlaying);

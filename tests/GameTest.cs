@@ -2,6 +2,7 @@
 // PlayerPrefs file of the test's own, offline unless a test points the game at its server's stand-in.
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,7 @@ public abstract class GameTest : IDisposable
 	protected void Restart() { player = new Player(prefs); }
 
 	// runs each command as typed; each must be understood and no script may fail; returns the last screen
+	// (its texts and buttons: the sounds lines are left out, the tests hear the sounds themselves)
 	protected string Play(params string[] commands)
 	{
 		string screen = "";
@@ -31,7 +33,7 @@ public abstract class GameTest : IDisposable
 			Assert.DoesNotContain("error:", screen);
 			if (command != "skipad") Assert.Contains("== scene", screen);
 		}
-		return screen;
+		return Regex.Replace(screen, "^(sounds|playing): .*\n", "", RegexOptions.Multiline);
 	}
 
 	protected static GameDataObject PDO { get { return GameObject.Find("PersistedData").GetComponent<GameDataObject>(); } }

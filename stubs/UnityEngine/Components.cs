@@ -76,7 +76,12 @@ namespace UnityEngine
 		public float maxDistance = 500, spatialBlend;
 		public bool isPlaying { get; private set; }
 
-		public void Play() { isPlaying = true; paused = false; }
+		public void Play()
+		{
+			isPlaying = true;
+			paused = false;
+			if (!loop && clip != null) Host.ClipsPlayed.Add(clip.name);
+		}
 		public void Stop() { isPlaying = false; paused = false; }
 		public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
 		public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
