@@ -60,13 +60,6 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public const string DeviceModelVariable = "GRAVITYBENDER_DEVICE_MODEL";
-
-		public static string deviceModel {
-			get {
-				string model = Environment.GetEnvironmentVariable(DeviceModelVariable);
-				return string.IsNullOrEmpty(model) ? "Stand-in device" : model;
-			}
-		}
+		public static string deviceModel { get { return "Stand-in device"; } }
 	}
 }

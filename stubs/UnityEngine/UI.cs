@@ -12,7 +12,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 
 		public void Invoke()
 		{
@@ -56,7 +55,7 @@ namespace UnityEngine.EventSystems
 {
 	public class BaseEventData { }
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+	public enum EventTriggerType { PointerEnter }
 
 	public class EventSystem : MonoBehaviour
 	{

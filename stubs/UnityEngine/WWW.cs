@@ -10,14 +10,12 @@ namespace UnityEngine
 	{
 		public const string ProxyVariable = "GRAVITYBENDER_PROXY";
 
-		public string url { get; private set; }
 		public string text { get; private set; }
 		public string error { get; private set; }
 		public bool isDone { get; private set; }
 
 		public WWW(string url)
 		{
-			this.url = url;
 			text = string.Empty;
 			string proxy = Environment.GetEnvironmentVariable(ProxyVariable);
 			if (string.IsNullOrEmpty(proxy)) {
