@@ -241,7 +241,8 @@ public class Player
 		if (camera == null) {
 			return "no camera in this scene";
 		}
-		Host.Touch (Host.ScreenPointOf (target.transform.position, camera));
+		// the finger rests there for the frames that the command runs, as a tap does
+		Host.Touch (Host.ScreenPointOf (target.transform.position, camera), FramesAfterCommand);
 		return null;
 	}
 

@@ -99,9 +99,12 @@ namespace UnityEngine
 
 	public enum KeyCode { None, Escape }
 
+	public enum TouchPhase { Began, Stationary }
+
 	public struct Touch
 	{
 		public Vector2 position;
+		public TouchPhase phase;
 	}
 
 	public static class Input
@@ -110,7 +113,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) { return Host.keysDown.Contains(name); }
 		public static bool GetKey(string name) { return Host.keysDown.Contains(name); }
 		public static int touchCount { get { return Host.touch.HasValue ? 1 : 0; } }
-		public static Touch GetTouch(int index) { return new Touch { position = Host.touch.Value }; }
+		public static Touch GetTouch(int index) { return new Touch { position = Host.touch.Value, phase = Host.frame == Host.touchBegan ? TouchPhase.Began : TouchPhase.Stationary }; }
 	}
 
 	public static class Application
