@@ -86,6 +86,21 @@ public class MenuTests : GameTest
 		Assert.Contains("scene level2", Play("tap Play"));
 	}
 
+	// a finger rests on the screen for some frames: the board of each world switches the level once
+	[Fact]
+	public void ATouchSwitchesTheLevelOnceOnTheBoardOfEachWorld()
+	{
+		SetMinerals(1400);
+		string[][] boards = { new[] { "tap Play" }, new[] { "tap World2", "tap Yes" }, new[] { "tap World3", "tap Yes" } };
+		for (int world = 0; world < 3; world++)
+		{
+			Play(boards[world]);
+			Host.ClipsPlayed.Clear();
+			Play("touch SelectLevel" + (world * 8 + 2));
+			Assert.Equal(new[] { "LevelSwitch" }, Host.ClipsPlayed);
+		}
+	}
+
 	[Fact]
 	public void GameBoardShowsTheLevelRecordAndTheWorldCompletion()
 	{

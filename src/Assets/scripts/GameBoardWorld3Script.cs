@@ -294,7 +294,7 @@ public class GameBoardWorld3Script : MonoBehaviour
             Application.LoadLevel ("thegame");
         }
 
-        if (Input.touchCount > 0) {
+        if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began) {
             if(!eventSystem.IsPointerOverGameObject(0)){
                 Ray rayorigin = cameraGO.GetComponent<Camera> ().ScreenPointToRay (Input.GetTouch(0).position);
                 RaycastHit hit=new RaycastHit();

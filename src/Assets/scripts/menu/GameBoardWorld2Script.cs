@@ -365,7 +365,7 @@ public class GameBoardWorld2Script : MonoBehaviour
 			Application.LoadLevel("thegame");
 		}
 
-		if (Input.touchCount > 0 && !eventSystem.IsPointerOverGameObject(0))
+		if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began && !eventSystem.IsPointerOverGameObject(0))
 		{
 			Ray ray = cameraGO.GetComponent<Camera>().ScreenPointToRay(Input.GetTouch(0).position);
 			RaycastHit hit = new RaycastHit();
