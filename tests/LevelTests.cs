@@ -138,16 +138,24 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
-	public void OutOfTimeAVideoGivesFortySecondsAndRefusingItEndsOnTheOutOfTimeScreen()
+	public void OutOfTimeAWholeVideoGivesFortySecondsAndRefusingItEndsOnTheOutOfTimeScreen()
 	{
 		string screen = Level("wait 1", "key q", "wait 1.5");
 		Assert.Contains("Time left 00:00", screen);
 		Assert.Contains("You ran out of time /  / Watch a short video and get more time", screen);
+		// a video closed early gives no time, and the offer comes again
+		screen = Play("skipad", "tap Yes");
+		Assert.Contains("Time left 00:00", screen);
+		Assert.Contains("You have to watch the whole video", screen);
+		Assert.Contains("You ran out of time", Play("tap OK", "wait 1"));
 		Assert.Contains("Time left 00:40", Play("tap Yes"));
 		Assert.Contains("Time left 00:39", Play("wait 1"));
 		Assert.Equal(0, Minerals);
 		Assert.Contains("BigText: Time is up", Play("key q", "wait 1.5", "tap No"));
 		Assert.Contains("== scene outoftime", Play("wait 5"));
+		// the level ended once, and not passed
+		Assert.Equal(1, PDO.CURRENT_ROUND);
+		Assert.Equal(1, PDO.NEXT_LEVEL);
 	}
 
 	[Fact]

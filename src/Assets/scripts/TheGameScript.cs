@@ -198,6 +198,8 @@ public class TheGameScript : MonoBehaviour
 		if (suggestType == "moretime" && rewardOk)
 		{
 			// watched full video - got time. exit
+			AddMoreTime();
+			StartCoroutine(UpdateTimeLeft());
 			suggestType = string.Empty;
 			rewardOk = false;
 			return;
@@ -790,6 +792,8 @@ public class TheGameScript : MonoBehaviour
 				LevelFailed();
 			else
 				LevelCompleted();
+
+			UpdatePDO();
 		}
 		else if (suggestType == "moreapps")
 		{
@@ -833,8 +837,6 @@ public class TheGameScript : MonoBehaviour
 			else
 			{
 				manTrans.GetComponent<TheManScript>().UnFreeze();
-				AddMoreTime();
-				StartCoroutine(UpdateTimeLeft());
 				PDO.DID_WATCH_VIDEO = true;
 
 				// backgroundmusic handled in didDismiss callback func
@@ -1166,10 +1168,14 @@ public class TheGameScript : MonoBehaviour
 				Debug.Log("total amount = " + amount);
 			}
 
-			if (timeLeft <= 0)
+			// while the offer of more time is on screen, time is not up again
+			if (timeLeft <= 0 && Time.timeScale > 0.0f)
 			{
 				OutOfTime();
-				UpdatePDO();
+
+				// the level ends now, unless more time is offered
+				if (outOfTime || levelPassed)
+					UpdatePDO();
 
 				return;
 			}
