@@ -109,7 +109,7 @@ public class BonusGame1Script : MonoBehaviour {
 	}
 
 	void CreateNewParts(){
-		GameObject newBorder = Instantiate(Borders) as GameObject;
+		GameObject newBorder = Instantiate(Borders);
 		newBorder.transform.parent = Ground.transform;
 		bordersOrigPos.y+=spaceBetween;
 		newBorder.transform.localPosition = bordersOrigPos;
@@ -138,12 +138,12 @@ public class BonusGame1Script : MonoBehaviour {
 
 		GameObject _newBrick;
 		if(Random.Range(0f,1f)>0.8f){
-			_newBrick = Instantiate(TheSpikeBrick) as GameObject;
+			_newBrick = Instantiate(TheSpikeBrick);
 		} else {
 			if(Random.Range(0f,1f)>0.5f){
-				_newBrick = Instantiate(TheCoinBrick) as GameObject;
+				_newBrick = Instantiate(TheCoinBrick);
 			} else {
-				_newBrick = Instantiate(TheBrick) as GameObject;
+				_newBrick = Instantiate(TheBrick);
 			}
 		}
 		_newBrick.transform.parent = Ground.transform;

@@ -155,8 +155,7 @@ public class BonusGame4Script : MonoBehaviour
 	void CreateNewParts() {
 
 		while(addedBricks.Count > 15) {
-			GameObject bb = addedBricks[0];
-			Destroy(bb.gameObject);
+			Destroy(addedBricks[0]);
 			addedBricks.RemoveAt(0);
 		}
 		GameObject newParts;
@@ -169,9 +168,9 @@ public class BonusGame4Script : MonoBehaviour
 		}
 		if(temp > 0.88f) {
 			if(UnityEngine.Random.Range(0f, 1f) > 0.5f) {
-				newParts = (GameObject)Instantiate(BordersWithLaser1);
+				newParts = Instantiate(BordersWithLaser1);
 			} else {
-				newParts = (GameObject)Instantiate(BordersWithLaser2);
+				newParts = Instantiate(BordersWithLaser2);
 			}
 
 			newParts.transform.parent = Ground.transform;
@@ -183,9 +182,9 @@ public class BonusGame4Script : MonoBehaviour
 			addedBricks.Add(newParts);
 		} else if(temp > 0.65f) {
 			if(UnityEngine.Random.Range(0f, 1f) > 0.5f) {
-				newParts = (GameObject)Instantiate(BordersWithSpikes1);
+				newParts = Instantiate(BordersWithSpikes1);
 			} else {
-				newParts = (GameObject)Instantiate(BordersWithSpikes2);
+				newParts = Instantiate(BordersWithSpikes2);
 			}
 
 			newParts.transform.parent = Ground.transform;
@@ -196,7 +195,7 @@ public class BonusGame4Script : MonoBehaviour
 
 			addedBricks.Add(newParts);
 		} else {
-			newParts = (GameObject)Instantiate(Borders);
+			newParts = Instantiate(Borders);
 
 			newParts.transform.parent = Ground.transform;
 
@@ -227,11 +226,11 @@ public class BonusGame4Script : MonoBehaviour
 
 			GameObject newBlock;
 			if(UnityEngine.Random.Range(0f, 1f) > 0.8f) {
-				newBlock = (GameObject)Instantiate(TheSpikeBrick);
+				newBlock = Instantiate(TheSpikeBrick);
 			} else if(UnityEngine.Random.Range(0f, 1f) > 0.5f) {
-				newBlock = (GameObject)Instantiate(TheCoinBrick);
+				newBlock = Instantiate(TheCoinBrick);
 			} else {
-				newBlock = (GameObject)Instantiate(TheBrick);
+				newBlock = Instantiate(TheBrick);
 			}
 
 			newBlock.transform.parent = Ground.transform;

@@ -136,7 +136,7 @@ public class GameBoardWorld3Script : MonoBehaviour
             collected += (int)PDO.LEVELS_DATA ["level" + i] ["collectedobjects"].n;
             total += (int)PDO.LEVELS_DATA ["level" + i] ["totalcoins"].n;
         }
-        int worldCompletion = Mathf.RoundToInt ((float)(100 * collected / total));
+        int worldCompletion = Mathf.RoundToInt (100 * collected / total);
         GameObject.Find ("CompletionText").GetComponent<Text> ().text = worldCompletion + "% Completed";
     }
 
