@@ -107,14 +107,14 @@ public class BonusGame2Script : MonoBehaviour {
 		Time.timeScale = 0.0f;
 
 		float prevHigh = PlayerPrefs.GetFloat ("bonusgame2highscore", 0.0f);
-		float heightitem = this.groundOrigPos.x - this.Ground.transform.position.x;
+		float distance = this.groundOrigPos.x - this.Ground.transform.position.x;
 		this.Results.SetActive (true);
-		if (heightitem > prevHigh) {
-			this.ResultText.text = "Bonus game over\n\nDistance: "+heightitem.ToString ("F2")+" m"+"\nMinerals: "+this.minerals + "\nOld highscore was\n"+prevHigh+" m"+"\nYou set a new highscore!";
-			PlayerPrefs.SetFloat ("bonusgame2highscore", float.Parse (heightitem.ToString ("F2")));
+		if (distance > prevHigh) {
+			this.ResultText.text = "Bonus game over\n\nDistance: "+distance.ToString ("F2")+" m"+"\nMinerals: "+this.minerals + "\nOld highscore was\n"+prevHigh+" m"+"\nYou set a new highscore!";
+			PlayerPrefs.SetFloat ("bonusgame2highscore", float.Parse (distance.ToString ("F2")));
 			PlayerPrefs.Save ();
 		} else {
-			this.ResultText.text = "Bonus game over\n\nDistance: "+heightitem.ToString ("F2")+" m" + "\nMinerals: "+this.minerals + "\nHighscore is\n"+prevHigh+" m";
+			this.ResultText.text = "Bonus game over\n\nDistance: "+distance.ToString ("F2")+" m" + "\nMinerals: "+this.minerals + "\nHighscore is\n"+prevHigh+" m";
 
 		}
 	}

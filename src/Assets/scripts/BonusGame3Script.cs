@@ -88,14 +88,14 @@ public class BonusGame3Script : MonoBehaviour {
 		Time.timeScale = 0.0f;
 		
 		float prevHigh = PlayerPrefs.GetFloat ("bonusgame3highscore", 0.0f);
-		float heightitem = this.groundOrigPos.y - this.Ground.transform.position.y;
+		float height = this.groundOrigPos.y - this.Ground.transform.position.y;
 		this.Results.SetActive (true);
-		if (heightitem > prevHigh) {
-			this.ResultText.text = "Bonus game over\n\nHeight: "+heightitem.ToString ("F2")+" m"+"\nMinerals: "+this.minerals + "\nOld highscore was\n"+prevHigh+" m"+"\nYou set a new highscore!";
-			PlayerPrefs.SetFloat ("bonusgame3highscore", float.Parse (heightitem.ToString ("F2")));
+		if (height > prevHigh) {
+			this.ResultText.text = "Bonus game over\n\nHeight: "+height.ToString ("F2")+" m"+"\nMinerals: "+this.minerals + "\nOld highscore was\n"+prevHigh+" m"+"\nYou set a new highscore!";
+			PlayerPrefs.SetFloat ("bonusgame3highscore", float.Parse (height.ToString ("F2")));
 			PlayerPrefs.Save ();
 		} else {
-			this.ResultText.text = "Bonus game over\n\nHeight: "+heightitem.ToString ("F2")+" m" + "\nMinerals: "+this.minerals + "\nHighscore is\n"+prevHigh+" m";
+			this.ResultText.text = "Bonus game over\n\nHeight: "+height.ToString ("F2")+" m" + "\nMinerals: "+this.minerals + "\nHighscore is\n"+prevHigh+" m";
 			
 		}
 	}

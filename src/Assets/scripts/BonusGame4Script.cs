@@ -160,13 +160,13 @@ public class BonusGame4Script : MonoBehaviour
 		}
 		GameObject newParts;
 
-		float temp = UnityEngine.Random.Range(0f, 1f);
+		float randomSpecial = UnityEngine.Random.Range(0f, 1f);
 
 		if(addedSpecialBorders) {
 			addedSpecialBorders = false;
-			temp = 0f;
+			randomSpecial = 0f;
 		}
-		if(temp > 0.88f) {
+		if(randomSpecial > 0.88f) {
 			if(UnityEngine.Random.Range(0f, 1f) > 0.5f) {
 				newParts = Instantiate(BordersWithLaser1);
 			} else {
@@ -180,7 +180,7 @@ public class BonusGame4Script : MonoBehaviour
 			addedSpecialBorders = true;
 
 			addedBricks.Add(newParts);
-		} else if(temp > 0.65f) {
+		} else if(randomSpecial > 0.65f) {
 			if(UnityEngine.Random.Range(0f, 1f) > 0.5f) {
 				newParts = Instantiate(BordersWithSpikes1);
 			} else {

@@ -82,8 +82,8 @@ public class GameBoardWorld3Script : MonoBehaviour
     }
 
     private void UpdateUnlockTexts() {
-        GameObject responseTextGO = GameObject.Find("UnlockScreen");
-        Transform[] childrenT = responseTextGO.GetComponentsInChildren<Transform>();
+        GameObject unlockScreen = GameObject.Find("UnlockScreen");
+        Transform[] childrenT = unlockScreen.GetComponentsInChildren<Transform>();
         int useCoins = (int)PDO.ITEMS_DATA["totalcoins"].n;
         foreach (Transform childT in childrenT) {
             if (childT.name == "UnlockText") {
@@ -121,9 +121,9 @@ public class GameBoardWorld3Script : MonoBehaviour
         PDO.WORLDS_DATA.SetField ("world3", 1);
         PDO.SaveData ();
 
-        JSONObject l1data = PDO.LEVELS_DATA ["level17"];
-        l1data.SetField ("unlocked", true);
-        PDO.LEVELS_DATA.SetField ("level17", l1data);
+        JSONObject levelData = PDO.LEVELS_DATA ["level17"];
+        levelData.SetField ("unlocked", true);
+        PDO.LEVELS_DATA.SetField ("level17", levelData);
         PDO.SaveData ();
 
         Application.LoadLevel ("gameboardworld3");
@@ -167,13 +167,13 @@ public class GameBoardWorld3Script : MonoBehaviour
     }
 
     private void SetCameraPosition() {
-        Vector3 hitPos = GameObject.Find ("SelectLevel" + PDO.NEXT_LEVEL).transform.position;
+        Vector3 levelPosition = GameObject.Find ("SelectLevel" + PDO.NEXT_LEVEL).transform.position;
 
-        hitPos -= new Vector3 (-0.9f, -3f, 8.6f);
+        levelPosition -= new Vector3 (-0.9f, -3f, 8.6f);
         if (PDO.SFX_ON) {
-            GameObject.Find ("Background").GetComponent<SoundManagerScript>().PlayLevelSwitchSound(hitPos);
+            GameObject.Find ("Background").GetComponent<SoundManagerScript>().PlayLevelSwitchSound(levelPosition);
         }
-        camTargetPos = hitPos;
+        camTargetPos = levelPosition;
 
         HighlightLevel ();
     }
@@ -296,9 +296,9 @@ public class GameBoardWorld3Script : MonoBehaviour
 
         if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began) {
             if(!eventSystem.IsPointerOverGameObject(0)){
-                Ray rayorigin = cameraGO.GetComponent<Camera> ().ScreenPointToRay (Input.GetTouch(0).position);
+                Ray ray = cameraGO.GetComponent<Camera> ().ScreenPointToRay (Input.GetTouch(0).position);
                 RaycastHit hit=new RaycastHit();
-                if (Physics.Raycast (rayorigin, out hit, 100f)) {
+                if (Physics.Raycast (ray, out hit, 100f)) {
                     string hitGOName = hit.collider.name;
                     SwitchLevel (hitGOName);
                 }

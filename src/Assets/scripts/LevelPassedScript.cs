@@ -40,20 +40,20 @@ public class LevelPassedScript : MonoBehaviour {
 		summaryText = GameObject.Find ("SummaryText").GetComponent<Text> ();
 		int clearanceTime = PDO.CLEARANCE_TIME;
 
-		int clearanceMinutes = clearanceTime % 60;
-		int clearanceHours = clearanceTime / 60;
+		int clearanceSeconds = clearanceTime % 60;
+		int clearanceMinutes = clearanceTime / 60;
 
+		string clearanceSecondsString = clearanceSeconds.ToString ();
 		string clearanceMinutesString = clearanceMinutes.ToString ();
-		string clearanceHoursString = clearanceHours.ToString ();
 
+		if (clearanceSeconds < 10) {
+			clearanceSecondsString = "0" + clearanceSecondsString;
+		} 
 		if (clearanceMinutes < 10) {
 			clearanceMinutesString = "0" + clearanceMinutesString;
 		} 
-		if (clearanceHours < 10) {
-			clearanceHoursString = "0" + clearanceHoursString;
-		} 
 
-		string timeString = clearanceHoursString + ":" + clearanceMinutesString;
+		string timeString = clearanceMinutesString + ":" + clearanceSecondsString;
 
 		if ((int)PDO.LEVELS_DATA ["level" + (PDO.NEXT_LEVEL - 1)] ["completiontime"].n == PDO.CLEARANCE_TIME) {
 			timeString += " (RECORD TIME)";

@@ -438,12 +438,12 @@ public class TheGameScript : MonoBehaviour
 
 		foundSpecials.SetActive(true);
 
-		int min = Mathf.RoundToInt(5f * Random.Range(2f, 5f));
+		int minerals = Mathf.RoundToInt(5f * Random.Range(2f, 5f));
 
 		foreach (Text aText in foundSpecials.GetComponentsInChildren<Text>())
 		{
 			if (aText.name == "MainText")
-				aText.text = "You found " + min + " minerals\nthe minerals are now added\nto your total balance\n\nUse minerals in the store";
+				aText.text = "You found " + minerals + " minerals\nthe minerals are now added\nto your total balance\n\nUse minerals in the store";
 
 			if (aText.name == "TimeItems")
 				aText.text = string.Empty;
@@ -459,7 +459,7 @@ public class TheGameScript : MonoBehaviour
 		manTrans.GetComponent<TheManScript>().StopLoopingSounds();
 		Time.timeScale = 0.0f;
 
-		PDO.ITEMS_DATA.SetField("totalcoins", (int)PDO.ITEMS_DATA["totalcoins"].n + min);
+		PDO.ITEMS_DATA.SetField("totalcoins", (int)PDO.ITEMS_DATA["totalcoins"].n + minerals);
 		PDO.SaveData();
 	}
 
