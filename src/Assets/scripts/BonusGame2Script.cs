@@ -254,18 +254,14 @@ public class BonusGame2Script : MonoBehaviour {
 
 
 		if (negativeGravity) {
-			Vector3 newCamPos = this.camPosOnNegativeG;
-			Vector3 theNewCamPos = Vector3.Lerp (this.camTrans.position, newCamPos, Time.deltaTime * 12);
-			this.camTrans.position = theNewCamPos;
+			this.camTrans.position = Vector3.Lerp (this.camTrans.position, this.camPosOnNegativeG, Time.deltaTime * 12);
 			
 			float angle = this.camTrans.localEulerAngles.x;
 			angle = Mathf.LerpAngle (angle, this.camEulersOnNegativeG.x, Time.deltaTime * 12);
 			this.camTrans.localEulerAngles = new Vector3 (angle, 0, 0);
 
 		} else {
-			Vector3 newCamPos = this.camPosOnPositiveG;
-			Vector3 theNewCamPos = Vector3.Lerp (this.camTrans.position, newCamPos, Time.deltaTime * 12);
-			this.camTrans.position = theNewCamPos;
+			this.camTrans.position = Vector3.Lerp (this.camTrans.position, this.camPosOnPositiveG, Time.deltaTime * 12);
 			
 			float angle = this.camTrans.localEulerAngles.x;
 			angle = Mathf.LerpAngle (angle, this.camEulersOnPositiveG.x, Time.deltaTime * 12);

@@ -281,17 +281,13 @@ public class BonusGame4Script : MonoBehaviour
 		}
 
 		if(negativeGravity) {
-			Vector3 theCamPos = camPosOnNegativeG;
-			Vector3 newCamPos = Vector3.Lerp(camTrans.position, theCamPos, Time.deltaTime * 12f);
-			camTrans.position = newCamPos;
+			camTrans.position = Vector3.Lerp(camTrans.position, camPosOnNegativeG, Time.deltaTime * 12f);
 
 			float angle = camTrans.localEulerAngles.x;
 			angle = Mathf.LerpAngle(angle, camEulersOnNegativeG.x, Time.deltaTime * 12f);
 			camTrans.localEulerAngles = new Vector3(angle, 0f, 0f);
 		} else {
-			Vector3 theCamPos = camPosOnPositiveG;
-			Vector3 newCamPos = Vector3.Lerp(camTrans.position, theCamPos, Time.deltaTime * 12f);
-			camTrans.position = newCamPos;
+			camTrans.position = Vector3.Lerp(camTrans.position, camPosOnPositiveG, Time.deltaTime * 12f);
 
 			float angle = camTrans.localEulerAngles.x;
 			angle = Mathf.LerpAngle(angle, camEulersOnPositiveG.x, Time.deltaTime * 12f);

@@ -299,8 +299,7 @@ public class GameBoardWorld3Script : MonoBehaviour
                 Ray ray = cameraGO.GetComponent<Camera> ().ScreenPointToRay (Input.GetTouch(0).position);
                 RaycastHit hit=new RaycastHit();
                 if (Physics.Raycast (ray, out hit, 100f)) {
-                    string hitGOName = hit.collider.name;
-                    SwitchLevel (hitGOName);
+                    SwitchLevel (hit.collider.name);
                 }
             }
         }
