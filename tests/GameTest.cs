@@ -15,7 +15,7 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
-		Environment.SetEnvironmentVariable("GRAVITYBENDER_PROXY", null);
+		Environment.SetEnvironmentVariable(WWW.ProxyVariable, null);
 		Restart();
 	}
 

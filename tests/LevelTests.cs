@@ -1,4 +1,4 @@
-// Playing a level (jobs 9-15): level 1 entered from the first start's game board, played as typed.
+// Playing a level: level 1 entered from the first start's game board, played as typed.
 using System.Linq;
 using UnityEngine;
 using Xunit;

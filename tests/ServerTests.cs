@@ -1,4 +1,4 @@
-// The install reward and the play report, through the game server's stand-in on loopback (jobs 8 and 20).
+// The install reward and the play report, through the game server's stand-in on loopback.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -13,7 +13,7 @@ public class ServerTests : GameTest, IDisposable
 	{
 		server = new GameServer(0, installs);
 		server.Start();
-		Environment.SetEnvironmentVariable("GRAVITYBENDER_PROXY", server.Url);
+		Environment.SetEnvironmentVariable(WWW.ProxyVariable, server.Url);
 	}
 
 	int Served(string page) { return server.Requests.Count(r => r.StartsWith("/gravitybender/" + page + "?")); }
@@ -21,7 +21,7 @@ public class ServerTests : GameTest, IDisposable
 	public new void Dispose()
 	{
 		if (server != null) server.Stop();
-		Environment.SetEnvironmentVariable("GRAVITYBENDER_PROXY", null);
+		Environment.SetEnvironmentVariable(WWW.ProxyVariable, null);
 		base.Dispose();
 	}
 
